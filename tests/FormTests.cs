@@ -1,0 +1,72 @@
+using System.IO;
+using System.Windows.Forms;
+using Microsoft.Win32;
+using Xunit;
+
+namespace WinDemoProgram.Tests
+{
+    public class FormTests
+    {
+        [Fact]
+        public void StartShowsPlaceholdersDefaultsAndTheStoredPaths()
+        {
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(Ui.RegistryKey))
+            {
+                key.SetValue("HTML path", "/docs/in.html");
+                key.SetValue("RTF path", "/docs/out.rtf");
+            }
+            using (Form1 form = Ui.Open())
+            {
+                Assert.NotNull(form.Get<PictureBox>("pictureBox1").Image);
+                Assert.NotNull(form.Get<PictureBox>("pictureBox2").Image);
+                Assert.Equal(16, form.Icon.Width);
+                Assert.Equal("Letter", form.Get<ComboBox>("pagesizeCombo").SelectedItem);
+                Assert.Equal("Auto-Detect", form.Get<ComboBox>("encodingCombo").SelectedItem);
+                Assert.Equal("/docs/in.html", form.Get<TextBox>("textBox1").Text);
+                Assert.Equal("/docs/out.rtf", form.Get<TextBox>("textBox2").Text);
+            }
+            Ui.ForgetPaths();
+            using (Form1 form = Ui.Open())
+            {
+                Assert.Equal("", form.Get<TextBox>("textBox1").Text);
+                Assert.Equal("", form.Get<TextBox>("textBox2").Text);
+            }
+        }
+
+        [Fact]
+        public void FormatButtonsSetTheOutputExtensionAndLeaveAnEmptyBoxEmpty()
+        {
+            using (Form1 form = Ui.Open())
+            {
+                TextBox output = form.Get<TextBox>("textBox2");
+                output.Text = "/docs/out.rtf";
+                form.Get<RadioButton>("radioButton2").Checked = true;
+                Assert.Equal("/docs/out.doc", output.Text);
+                form.Get<RadioButton>("radioButton3").Checked = true;
+                Assert.Equal("/docs/out.txt", output.Text);
+                form.Get<RadioButton>("radioButton1").Checked = true;
+                Assert.Equal("/docs/out.rtf", output.Text);
+
+                output.Text = "";
+                form.Get<RadioButton>("radioButton2").Checked = true;
+                Assert.Equal("", output.Text);
+            }
+        }
+
+        [Fact]
+        public void ConvertStoresThePathsThatTheNextStartRestores()
+        {
+            Ui.ForgetPaths();
+            string dir = Ui.NewFolder();
+            string input = Path.Combine(dir, "page.html"), output = Path.Combine(dir, "page.rtf");
+            File.WriteAllText(input, "<p>Remembered</p>");
+            using (Form1 form = Ui.Open())
+                form.Convert(input, output);
+            using (Form1 form = Ui.Open())
+            {
+                Assert.Equal(input, form.Get<TextBox>("textBox1").Text);
+                Assert.Equal(output, form.Get<TextBox>("textBox2").Text);
+            }
+        }
+    }
+}
