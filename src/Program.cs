@@ -615,7 +615,7 @@ namespace WinDemoProgram
                     BarVal(1);
                     // The result is opened with its associated application only after a successful
                     // conversion.
-                    Process.Start(textBox2.Text);
+                    OpenWithDesktop(textBox2.Text);
                 }
                 catch
                 {
@@ -673,7 +673,7 @@ namespace WinDemoProgram
                 s = "Done! " + i.ToString() + " of " + htmlPathes.Length.ToString() 
                     + " file(s) converted successfully.";
                 SetText(s);
-                Process.Start(textBox2.Text);
+                OpenWithDesktop(textBox2.Text);
             }            
         }
 
@@ -795,7 +795,19 @@ namespace WinDemoProgram
 
         private void linkLabel1_LinkClicked(object sender, System.Windows.Forms.LinkLabelLinkClickedEventArgs e)
         {
-            Process.Start("http://www.vendor.example/products/html-to-rtf/order.php");
+            OpenWithDesktop("http://www.vendor.example/products/html-to-rtf/order.php");
+        }
+
+        /// <summary>
+        /// Opens a document or an address with the desktop's associated application. On Unix,
+        /// Process.Start does not reach the desktop's opener by itself, so xdg-open is started.
+        /// </summary>
+        private void OpenWithDesktop(string target)
+        {
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+                Process.Start("xdg-open", "\"" + target + "\"");
+            else
+                Process.Start(target);
         }
 
         private void button4_Click_1(object sender, System.EventArgs e)

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using Xunit;
@@ -66,6 +67,19 @@ namespace WinDemoProgram.Tests
             {
                 Assert.Equal(input, form.Get<TextBox>("textBox1").Text);
                 Assert.Equal(output, form.Get<TextBox>("textBox2").Text);
+            }
+        }
+
+        [Fact]
+        public void PurchaseLinkHandsTheOrderPageToTheOpener()
+        {
+            string log = Ui.OpenerLog();
+            using (Form1 form = Ui.Open())
+            {
+                LinkLabel link = form.Get<LinkLabel>("linkLabel1");
+                typeof(LinkLabel).GetMethod("OnLinkClicked", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(link, new object[] { new LinkLabelLinkClickedEventArgs(link.Links[0]) });
+                Assert.Equal(new[] { "http://www.vendor.example/products/html-to-rtf/order.php" }, Ui.Opened(log));
             }
         }
     }

@@ -56,17 +56,54 @@ namespace WinDemoProgram.Tests
         public static void WaitForWorker(Form1 form)
         {
             Thread worker = form.Worker();
-            while (worker != null && worker.IsAlive)
+            PumpUntil(() => worker == null || !worker.IsAlive);
+            Application.DoEvents();
+        }
+
+        /// <summary>
+        /// Pumps the form's messages until done is true, for at most half a minute.
+        /// </summary>
+        public static void PumpUntil(Func<bool> done)
+        {
+            DateTime end = DateTime.Now.AddSeconds(30);
+            while (!done() && DateTime.Now < end)
             {
                 Application.DoEvents();
-                Thread.Sleep(10);
+                Thread.Sleep(1);
             }
-            Application.DoEvents();
+        }
+
+        /// <summary>
+        /// Points the desktop's opener (stubs/xdg-open, first on PATH) at a fresh record.
+        /// </summary>
+        public static string OpenerLog()
+        {
+            string log = Path.Combine(NewFolder(), "opened.log");
+            Environment.SetEnvironmentVariable("XDG_OPEN_LOG", log);
+            return log;
+        }
+
+        /// <summary>
+        /// The targets that the opener has recorded; it runs without being waited for.
+        /// </summary>
+        public static string[] Opened(string log)
+        {
+            PumpUntil(() => File.Exists(log) && File.ReadAllText(log).EndsWith("\n"));
+            return File.Exists(log) ? File.ReadAllLines(log) : new string[0];
+        }
+
+        // The folders of the last run are removed at the start of the next.
+        private static readonly string root = Path.Combine(Path.GetTempPath(), "windemo-tests");
+
+        static Ui()
+        {
+            if (Directory.Exists(root))
+                Directory.Delete(root, true);
         }
 
         public static string NewFolder()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "windemo-" + Guid.NewGuid().ToString("N"));
+            string dir = Path.Combine(root, Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             return dir;
         }
