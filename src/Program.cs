@@ -751,7 +751,7 @@ namespace WinDemoProgram
                 // C:\docs\page.html gives s = C:\docs and name = \page, so the output becomes
                 // C:\docs\page.rtf. A name the substrings cannot handle throws, and the catch
                 // below leaves the output box unchanged.
-                int startpos = textBox1.Text.LastIndexOf("\\");
+                int startpos = textBox1.Text.LastIndexOf(Path.DirectorySeparatorChar);
                 int pos = textBox1.Text.LastIndexOf(".");
                 try
                 {
@@ -778,10 +778,10 @@ namespace WinDemoProgram
             else
             {
                 // The save dialog opens in the input file's folder, with the input's base name.
-                int startpos = textBox1.Text.LastIndexOf("\\");
+                int startpos = textBox1.Text.LastIndexOf(Path.DirectorySeparatorChar);
                 int pos = textBox1.Text.LastIndexOf(".");
                 string s = textBox1.Text.Substring(0, startpos);
-                string name = textBox1.Text.Substring(startpos, pos - startpos);
+                string name = textBox1.Text.Substring(startpos + 1, pos - startpos - 1);
                 sd.FileName = name;
                 sd.InitialDirectory = s;
             }

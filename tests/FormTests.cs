@@ -1,7 +1,6 @@
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
-using Microsoft.Win32;
 using Xunit;
 
 namespace WinDemoProgram.Tests
@@ -11,11 +10,7 @@ namespace WinDemoProgram.Tests
         [Fact]
         public void StartShowsPlaceholdersDefaultsAndTheStoredPaths()
         {
-            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(Ui.RegistryKey))
-            {
-                key.SetValue("HTML path", "/docs/in.html");
-                key.SetValue("RTF path", "/docs/out.rtf");
-            }
+            Ui.StorePaths("/docs/in.html", "/docs/out.rtf");
             using (Form1 form = Ui.Open())
             {
                 Assert.NotNull(form.Get<PictureBox>("pictureBox1").Image);
@@ -67,6 +62,38 @@ namespace WinDemoProgram.Tests
             {
                 Assert.Equal(input, form.Get<TextBox>("textBox1").Text);
                 Assert.Equal(output, form.Get<TextBox>("textBox2").Text);
+            }
+        }
+
+        [Fact]
+        public void BrowseForTheInputFillsItAndTheOutputBesideIt()
+        {
+            string dir = Ui.NewFolder();
+            string page = Path.Combine(dir, "page.html");
+            File.WriteAllText(page, "<p>Page</p>");
+            // The dialog starts in the folder of the stored input.
+            Ui.StorePaths(page, "");
+            using (Form1 form = Ui.Open())
+            {
+                Ui.AnswerFileDialog(form.Get<Button>("button5"), page);
+                Assert.Equal(page, form.Get<TextBox>("textBox1").Text);
+                Assert.Equal(Path.Combine(dir, "page.rtf"), form.Get<TextBox>("textBox2").Text);
+            }
+        }
+
+        [Fact]
+        public void BrowseForTheOutputStartsAtTheInputsFolderAndName()
+        {
+            string dir = Ui.NewFolder();
+            // With no input, the dialog starts at the stored output path.
+            Ui.StorePaths("", dir);
+            using (Form1 form = Ui.Open())
+            {
+                Assert.Equal("myText", Ui.AnswerFileDialog(form.Get<Button>("button6"), null));
+
+                form.Get<TextBox>("textBox1").Text = Path.Combine(dir, "page.html");
+                Assert.Equal("page", Ui.AnswerFileDialog(form.Get<Button>("button6"), null));
+                Assert.Equal(Path.Combine(dir, "page.rtf"), form.Get<TextBox>("textBox2").Text);
             }
         }
 

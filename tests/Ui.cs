@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -99,6 +100,40 @@ namespace WinDemoProgram.Tests
         {
             if (Directory.Exists(root))
                 Directory.Delete(root, true);
+            // An exception in a handler fails the test instead of waiting in Mono's error dialog.
+            Application.ThreadException += (sender, e) => { throw e.Exception; };
+        }
+
+        /// <summary>
+        /// Clicks a button that shows a file dialog, types fileName into the dialog (unless null),
+        /// confirms it and then any message box that it raises. Returns the name that the dialog
+        /// offered.
+        /// </summary>
+        public static string AnswerFileDialog(Button button, string fileName)
+        {
+            string offered = null;
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += delegate
+            {
+                // Mono's dialogs and message boxes are forms of their own; the newest is on top.
+                Form top = Application.OpenForms.Cast<Form>().Last();
+                if (top.GetType().Name == "DialogForm" && offered == null)
+                {
+                    ComboBox name = top.Controls.OfType<ComboBox>().First(c => c.DropDownStyle != ComboBoxStyle.DropDownList);
+                    offered = name.Text;
+                    if (fileName != null)
+                        name.Text = fileName;
+                }
+                else if (!top.GetType().Name.Contains("MessageBox"))
+                    return;
+                // The click runs after this tick, since a box that it raises needs ticks of its own.
+                Button ok = top.Controls.OfType<Button>().First(b => b.Text == "Open" || b.Text == "Save" || b.Text == "OK");
+                top.BeginInvoke((Action)ok.PerformClick);
+            };
+            timer.Start();
+            button.PerformClick();
+            timer.Stop();
+            return offered;
         }
 
         public static string NewFolder()
@@ -106,6 +141,15 @@ namespace WinDemoProgram.Tests
             string dir = Path.Combine(root, Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             return dir;
+        }
+
+        public static void StorePaths(string htmlPath, string rtfPath)
+        {
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(RegistryKey))
+            {
+                key.SetValue("HTML path", htmlPath);
+                key.SetValue("RTF path", rtfPath);
+            }
         }
 
         public static void ForgetPaths()
