@@ -459,17 +459,17 @@ namespace WinDemoProgram
                 toRtf.OutputFormat = SautinSoft.HtmlToRtf.eOutputFormat.RTF;
                 // The output extension is forced to match the chosen format. This same path is
                 // then written to and opened.
-                textBox2.Text = Path.ChangeExtension(textBox2.Text, ".rtf");
+                SetOutput(Path.ChangeExtension(textBox2.Text, ".rtf"));
             }
             else if (radioButton2.Checked == true)
             {
                 toRtf.OutputFormat = SautinSoft.HtmlToRtf.eOutputFormat.DOC;
-                textBox2.Text = Path.ChangeExtension(textBox2.Text, ".doc");
+                SetOutput(Path.ChangeExtension(textBox2.Text, ".doc"));
             }
             else if (radioButton3.Checked == true)
             {
                 toRtf.OutputFormat = SautinSoft.HtmlToRtf.eOutputFormat.TXT;
-                textBox2.Text = Path.ChangeExtension(textBox2.Text, ".txt");
+                SetOutput(Path.ChangeExtension(textBox2.Text, ".txt"));
             }
 
             //Selecting Page Size
@@ -730,6 +730,19 @@ namespace WinDemoProgram
             msg.Text = text;
         }
 
+        /// <summary>
+        /// Sets the output box from the worker thread, marshalled to the UI thread like SetText.
+        /// </summary>
+        private void SetOutput(string text)
+        {
+            if (textBox2.InvokeRequired)
+            {
+                textBox2.Invoke(new SetTextCallback(SetOutput), new object[] { text });
+                return;
+            }
+            textBox2.Text = text;
+        }
+
         private void button4_Click(object sender, System.EventArgs e)
         {
             Process.Start("http://www.vendor.example/products/html-to-rtf/order.php");
@@ -780,7 +793,10 @@ namespace WinDemoProgram
                 // The save dialog opens in the input file's folder, with the input's base name.
                 int startpos = textBox1.Text.LastIndexOf(Path.DirectorySeparatorChar);
                 int pos = textBox1.Text.LastIndexOf(".");
-                string s = textBox1.Text.Substring(0, startpos);
+                // A dot before the last separator, or none, means the name has no extension.
+                if (pos <= startpos)
+                    pos = textBox1.Text.Length;
+                string s = textBox1.Text.Substring(0, Math.Max(startpos, 0));
                 string name = textBox1.Text.Substring(startpos + 1, pos - startpos - 1);
                 sd.FileName = name;
                 sd.InitialDirectory = s;

@@ -94,6 +94,13 @@ namespace WinDemoProgram.Tests
                 form.Get<TextBox>("textBox1").Text = Path.Combine(dir, "page.html");
                 Assert.Equal("page", Ui.AnswerFileDialog(form.Get<Button>("button6"), null));
                 Assert.Equal(Path.Combine(dir, "page.rtf"), form.Get<TextBox>("textBox2").Text);
+
+                // An input without an extension, or without a folder, still offers its name.
+                form.Get<TextBox>("textBox1").Text = Path.Combine(dir, "notes");
+                Assert.Equal("notes", Ui.AnswerFileDialog(form.Get<Button>("button6"), null));
+                Assert.Equal(Path.Combine(dir, "notes.rtf"), form.Get<TextBox>("textBox2").Text);
+                form.Get<TextBox>("textBox1").Text = "page.html";
+                Assert.Equal("page", Ui.AnswerFileDialog(form.Get<Button>("button6"), null));
             }
         }
 

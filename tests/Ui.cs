@@ -102,6 +102,8 @@ namespace WinDemoProgram.Tests
                 Directory.Delete(root, true);
             // An exception in a handler fails the test instead of waiting in Mono's error dialog.
             Application.ThreadException += (sender, e) => { throw e.Exception; };
+            // Controls refuse other threads, as they do under a debugger.
+            Control.CheckForIllegalCrossThreadCalls = true;
         }
 
         /// <summary>
