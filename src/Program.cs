@@ -417,6 +417,9 @@ namespace WinDemoProgram
         /// </summary>
         private void button1_Click(object sender, System.EventArgs e)
         {
+            // A click while a conversion runs is ignored, so Stop still reaches the running worker.
+            if (newThread != null && newThread.IsAlive)
+                return;
             msg.Text = "";
             if (textBox1.Text == "")
             {
@@ -439,8 +442,8 @@ namespace WinDemoProgram
                         
             oki = "Converting ...";
             msg.Text = oki;            
-            // The form stays responsive while converting. newThread keeps the latest worker so
-            // Stop can abort it.
+            // The form stays responsive while converting. newThread keeps the worker so Stop
+            // can abort it.
             newThread = new Thread(new ThreadStart(ConvertHTML));
             newThread.Start();
         }
@@ -689,6 +692,9 @@ namespace WinDemoProgram
 
                 Key1.SetValue("HTML path", htmlPath);
                 Key1.SetValue("RTF path", rtfPath);
+                Key1.Close();
+                Key.Close();
+                RootKey.Close();
             }
             catch { }
         }
@@ -708,6 +714,9 @@ namespace WinDemoProgram
 
                 htmlPath = (string)Key1.GetValue("HTML path");
                 rtfPath = (string)Key1.GetValue("RTF path");
+                Key1.Close();
+                Key.Close();
+                RootKey.Close();
             }
             catch { }
         }
@@ -817,13 +826,18 @@ namespace WinDemoProgram
         /// <summary>
         /// Opens a document or an address with the desktop's associated application. On Unix,
         /// Process.Start does not reach the desktop's opener by itself, so xdg-open is started.
+        /// When nothing can open the target, it is left unopened; a conversion has still succeeded.
         /// </summary>
         private void OpenWithDesktop(string target)
         {
-            if (Environment.OSVersion.Platform == PlatformID.Unix)
-                Process.Start("xdg-open", "\"" + target + "\"");
-            else
-                Process.Start(target);
+            try
+            {
+                if (Environment.OSVersion.Platform == PlatformID.Unix)
+                    Process.Start("xdg-open", "\"" + target + "\"");
+                else
+                    Process.Start(target);
+            }
+            catch { }
         }
 
         private void button4_Click_1(object sender, System.EventArgs e)
