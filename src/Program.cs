@@ -629,7 +629,7 @@ namespace WinDemoProgram
             {//convert a set of files in the directory
                 // Batch mode uses only the folders of the two paths; the file names in the boxes
                 // are ignored.
-                string htmlDir = Path.GetDirectoryName(textBox1.Text);
+                string htmlDir = Path.GetDirectoryName(Path.GetFullPath(textBox1.Text));
                 string rtfDir = Path.GetDirectoryName(textBox2.Text);
 
                 // "*.htm*" picks up both .htm and .html files.
@@ -864,8 +864,9 @@ namespace WinDemoProgram
             if (newThread != null)
             {
                 newThread.Abort();
-                msg.Text = "Converting stopped";
-                bar1.Value = 0;
+                // Queued behind any report that the worker left waiting, so they cannot undo these.
+                BeginInvoke(new SetTextCallback(SetText), new object[] { "Converting stopped" });
+                BeginInvoke(new SetProgressVal(BarVal), new object[] { 0 });
             }
         }
 

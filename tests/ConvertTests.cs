@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -91,6 +92,11 @@ namespace WinDemoProgram.Tests
                 Assert.Equal(new[] { "a.rtf", "b.rtf", "c.rtf" },
                     Directory.GetFileSystemEntries(output).Select(Path.GetFileName).OrderBy(n => n));
                 Assert.Equal(new[] { Path.Combine(output, "result.rtf") }, Ui.Opened(log));
+
+                // A bare file name is looked up in the working folder, and so is its folder.
+                Environment.CurrentDirectory = input;
+                form.Convert("a.htm", Path.Combine(output, "result.rtf"));
+                Assert.Equal("Done! 2 of 3 file(s) converted successfully.", form.Status());
             }
         }
 
@@ -98,7 +104,7 @@ namespace WinDemoProgram.Tests
         public void StopEndsABatchBeforeTheRestIsConverted()
         {
             string input = Ui.NewFolder(), output = Ui.NewFolder();
-            string page = string.Concat(Enumerable.Repeat("<p>Some <b>text</b> to convert</p>", 20000));
+            string page = string.Concat(Enumerable.Repeat("<p>Some <b>text</b> to convert</p>", 2000));
             for (int i = 0; i < 5; i++)
                 File.WriteAllText(Path.Combine(input, "page" + i + ".html"), page);
             using (Form1 form = Ui.Open())
@@ -108,6 +114,9 @@ namespace WinDemoProgram.Tests
                 form.Get<TextBox>("textBox2").Text = Path.Combine(output, "page0.rtf");
                 form.Get<Button>("button1").PerformClick();
                 Ui.PumpUntil(() => form.Status().StartsWith("2 of 5"));
+                // The worker has converted the second page and now waits for the form to take its
+                // progress report.
+                System.Threading.Thread.Sleep(500);
                 form.Get<Button>("button2").PerformClick();
                 Ui.WaitForWorker(form);
 
