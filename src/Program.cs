@@ -27,7 +27,7 @@ namespace WinDemoProgram
         private int f;
         private delegate void SetProgressVal(int val);
         private delegate void SetTextCallback(string text);
-        private string oki, htmlPath, rtfPath;
+        private string htmlPath, rtfPath;
         private Thread newThread = null;
         private System.Windows.Forms.Label msg;
         private System.Windows.Forms.Button button5;
@@ -440,8 +440,7 @@ namespace WinDemoProgram
             // conversion fails or is stopped.
             SaveToReg(textBox1.Text, textBox2.Text);
                         
-            oki = "Converting ...";
-            msg.Text = oki;            
+            msg.Text = "Converting ...";
             // The form stays responsive while converting. newThread keeps the worker so Stop
             // can abort it.
             newThread = new Thread(new ThreadStart(ConvertHTML));
